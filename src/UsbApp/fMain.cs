@@ -560,7 +560,7 @@ namespace UsbApp
         {
             uint test = InputNumber - Filter;
             if (test >= 0)
-                return FileInfo.ProductNo - Filter;
+                return InputNumber - Filter;
 
             else return InputNumber;
             
