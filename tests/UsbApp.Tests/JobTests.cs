@@ -7,7 +7,6 @@ using System.Threading;
 using System.Windows.Forms;
 using BootloaderDevice;
 using LibHid;
-using UsbApp;
 using Xunit;
 
 namespace UsbApp.Tests
@@ -25,10 +24,10 @@ namespace UsbApp.Tests
 		readonly fMain form;
 		readonly System.Windows.Forms.Timer boxWatcher = new System.Windows.Forms.Timer { Interval = 50 };
 		/// <summary>
-		/// Caption and text of each message box, answered with Answer.
+		/// Caption and text of each message box, answered with answer.
 		/// </summary>
 		readonly List<string> boxes = new List<string>();
-		DialogResult Answer = DialogResult.OK;
+		DialogResult answer = DialogResult.OK;
 		readonly string file = Path.GetTempFileName();
 
 		public JobTests()
@@ -55,7 +54,7 @@ namespace UsbApp.Tests
 				if (box.GetType().Name == "MessageBoxForm")
 				{
 					boxes.Add(box.Text + ": " + box.GetType().GetField("msgbox_text", Private).GetValue(box));
-					box.DialogResult = Answer;
+					box.DialogResult = answer;
 				}
 		}
 
@@ -268,7 +267,7 @@ namespace UsbApp.Tests
 		public void FlashWritesTheOemIdWhenThePasswordIsGiven()
 		{
 			typeof(fMain).GetField("OEMID_Write_Active", Private).SetValue(form, true);
-			Answer = DialogResult.Yes;
+			answer = DialogResult.Yes;
 			PlugIn();
 			Open(Firmware(oem: 2));
 			FlashToTheEnd();
