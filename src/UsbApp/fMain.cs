@@ -228,7 +228,7 @@ namespace UsbApp
         private void usb_OnDeviceArrived(object sender, EventArgs e)
         {
             if (this.InvokeRequired)
-                this.Invoke(new EventHandler(usb_OnSpecifiedDeviceRemoved), new object[] { sender, e });
+                this.Invoke(new EventHandler(usb_OnDeviceArrived), new object[] { sender, e });
             else
             {
                 toolSSStatus.Text = "Status: USB Connected";
@@ -260,7 +260,7 @@ namespace UsbApp
         private void usb_OnSpecifiedDeviceArrived(object sender, EventArgs e)
         {
             if (this.InvokeRequired)
-                this.Invoke(new EventHandler(usb_OnSpecifiedDeviceRemoved), new object[] { sender, e });
+                this.Invoke(new EventHandler(usb_OnSpecifiedDeviceArrived), new object[] { sender, e });
             else
             {
                 toolSSStatus.Text = "Status: USB Connected";
@@ -752,9 +752,9 @@ namespace UsbApp
             else
             {
                 string vs = BitConverter.ToString(data, 3); //1.0.0
-                int minor1 = int.Parse(vs.Substring(3, 2));
-                int minor2 = int.Parse(vs.Substring(6, 2));
-                int major = int.Parse(vs.Substring(9, 2));
+                int minor1 = int.Parse(vs.Substring(3, 2), NumberStyles.HexNumber);
+                int minor2 = int.Parse(vs.Substring(6, 2), NumberStyles.HexNumber);
+                int major = int.Parse(vs.Substring(9, 2), NumberStyles.HexNumber);
                 label3.Text = "BL: " + major.ToString() + "." + minor2.ToString() + "." + minor1.ToString();
             }
             label3.Visible = true;
