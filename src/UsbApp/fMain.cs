@@ -92,7 +92,7 @@ namespace UsbApp
         /// Define sequence states
         /// </summary>
         const byte SEQ_READ_DEVICE_ID = 0;
-        const byte SQL_VALIDATE_INFO = 1;
+        const byte SEQ_VALIDATE_INFO = 1;
         const byte SEQ_READ_OEMID_ID = 2;
         const byte SEQ_READ_VALIDATE_OEMID = 3;
         const byte SEQ_FLASH_APP = 4;
@@ -862,7 +862,7 @@ namespace UsbApp
                 case (SEQ_READ_DEVICE_ID):   // Initial state, read product information
                     if (ProductID.DataValid)
                     {
-                        SEQ_State = SQL_VALIDATE_INFO;
+                        SEQ_State = SEQ_VALIDATE_INFO;
                         SEQ_Retry = SEQ_RETRY;
                     }
                     else
@@ -870,7 +870,7 @@ namespace UsbApp
                         usb_Txdata(USB_COMMAND_DEVICEID, null);
                     }
                     break;
-                case (SQL_VALIDATE_INFO):
+                case (SEQ_VALIDATE_INFO):
                         if ( ! ValidateInfo())
                             return;
                         SEQ_State = SEQ_READ_OEMID_ID;
