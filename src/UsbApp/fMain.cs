@@ -363,7 +363,7 @@ namespace UsbApp
 		{
 			uint flashBufferIndex;
             bool rtn = true;
-			byte[] Data=new byte[65];
+			byte[] Data=new byte[USB_BUFFER_LENGTH];
             pFlashProgress.Maximum=FlashBuffer.Length;
             pFlashProgress.Value=0;
             Application.DoEvents();
@@ -815,7 +815,7 @@ namespace UsbApp
                 if (cmd == USB_COMMAND_SERVICE_MODE || cmd == USB_COMMAND_READ_BOOT_VERSION || cmd == USB_COMMAND_DEVICEID || Bootloader_Ver >= 0x02000100)
                 {
                     byte[] crc = BitConverter.GetBytes(crc16_calc(CRCSIZE, data));
-                    Array.Copy(crc, 0, data, USB_BUFFER_LENGTH - 2, CRCSIZE);
+                    Array.Copy(crc, 0, data, USB_BUFFER_LENGTH - CRCSIZE, CRCSIZE);
                 }
                 while(numberOfRetries-- > 0){
                     // Cleared before each send so a reply to an earlier packet is not taken for
