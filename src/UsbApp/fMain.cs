@@ -171,8 +171,8 @@ namespace UsbApp
             try
             {
                 // Errors here are shown, but the form still opens.
-                usb.ProductId = int.Parse("FF03", System.Globalization.NumberStyles.HexNumber);
-                usb.VendorId = int.Parse("15A2", System.Globalization.NumberStyles.HexNumber);
+                usb.ProductId = 0xFF03;
+                usb.VendorId = 0x15A2;
                 usb.CheckDevicePresent();
             }
             catch (Exception exception)
@@ -352,11 +352,9 @@ namespace UsbApp
 
         bool EraseAppFirmware()
         {
-            bool rtn = true;
-
 		    if (usb_Txdata(USB_COMMAND_ERASE, null)==0)
 				return false;
-            return rtn;
+            return true;
        }
 		
 		bool FlashApplication()
@@ -379,8 +377,8 @@ namespace UsbApp
                     {
                         // Bytes 3..6 carry the offset inside the sector, and bytes 7..8 the count
                         // of data bytes in this packet.
-                        Array.Copy(BitConverter.GetBytes((uint)flashBufferIndex), 0, Data, 3, 4);
-                        int ix = 9;
+                        Array.Copy(BitConverter.GetBytes(flashBufferIndex), 0, Data, 3, 4);
+                        int ix;
                         for (ix=9; ix <(54+9)  && i < FlashBuffer.Length && flashBufferIndex < FLASH_SECTORSIZE; ix++, flashBufferIndex++, i++)
                             Data[ix] = FlashBuffer[i];
 
@@ -407,8 +405,8 @@ namespace UsbApp
                     // After the inner loop, i has moved one sector past the sector's start, so i -
                     // 1024 is that sector's offset. The first sector is programmed at 0x2000, the
                     // second at 0x2400. Bytes 7..8 hold the sector length, 1024.
-                    Array.Copy(BitConverter.GetBytes((uint)FLASH_START_ADR+(i-FLASH_SECTORSIZE)), 0, Data, 3, 4);
-                    Array.Copy(BitConverter.GetBytes((uint)flashBufferIndex), 0, Data, 7, 2);
+                    Array.Copy(BitConverter.GetBytes(FLASH_START_ADR+(i-FLASH_SECTORSIZE)), 0, Data, 3, 4);
+                    Array.Copy(BitConverter.GetBytes(flashBufferIndex), 0, Data, 7, 2);
                     if (usb_Txdata(USB_COMMAND_PROGRAM_BLOCK, Data)==0){ //Comunication error - program block
                         return false;
                     }
@@ -442,8 +440,7 @@ namespace UsbApp
         private string ByteArrayToString(byte[] data, int offset, int lenght)
         {
             string str=string.Empty;
-            int len = offset;
-            for (len = 0; len < lenght && data[offset + len] != 0; len++)
+            for (int len = 0; len < lenght && data[offset + len] != 0; len++)
                 str += ((char)data[offset + len]).ToString();
             return str;
 
@@ -552,9 +549,7 @@ namespace UsbApp
 
         private bool ValidateProductNumber(SE_FileInfo FileInfo, SE_ProductID ProductID)
         {
-            bool valid = false;
-            valid = NumberFilter(FileInfo.ProductNo, 200) == NumberFilter(ProductID.ProductNo, 200);
-            return valid;
+            return NumberFilter(FileInfo.ProductNo, 200) == NumberFilter(ProductID.ProductNo, 200);
         }
         private uint NumberFilter(uint InputNumber, uint Filter) 
         {
@@ -616,7 +611,6 @@ namespace UsbApp
 
         public void bBrowseApplicationFile_Click(object sender, EventArgs e)
         {
-			string Text=string.Empty;
             lStatus.Visible = false; // Remove text for successfully flashed message
 			OpenFileDialog openFileDialog1 = new OpenFileDialog();
 			if (Directory.Exists(LastFirmwareDir))
@@ -637,7 +631,7 @@ namespace UsbApp
                 if (!Firmware_Loaded)
                 {
                     toolSSStatus.Text = "Status: Error";
-                    MessageBox.Show("Error loading firmware file \r\n\n" + Text, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    MessageBox.Show("Error loading firmware file \r\n\n", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
             }
             
@@ -650,11 +644,9 @@ namespace UsbApp
 		/// </summary>
 		private bool Extracts19file(string filename)
         {
-			string Buffer=string.Empty;
 				if (File.Exists(filename))
                 {
-					Buffer=File.ReadAllText(filename);
-					s19_data_strings = System.Text.RegularExpressions.Regex.Split(Buffer, "\r\n");
+					s19_data_strings = System.Text.RegularExpressions.Regex.Split(File.ReadAllText(filename), "\r\n");
                     return true;
 				}
                 else
